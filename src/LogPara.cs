@@ -148,6 +148,7 @@ namespace ZENDARIX.TOOLS.LOG
             });
 
             LogHelper.AddDtls(logDtls);
+            logDtls.Clear();
 
             index++;
         }
