@@ -120,10 +120,8 @@ namespace ZENDARIX.TOOLS.LOG
 
             LogHelper.AddDtls(logDtls);
 
-            // Both references are cleared after writing, so this object takes no further lines
-            // once Add() has run.
-            logMst = null;
-            logDtls = null;
+            // The written lines are cleared; the master stays, so further lines join the same entry.
+            logDtls.Clear();
         }
 
         /// <summary>

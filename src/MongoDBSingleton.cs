@@ -62,8 +62,12 @@ namespace ZENDARIX.MData
             database.GetCollection<T>(collectionName).InsertOne(document);
         }
 
+        /// <summary>
+        /// An empty list writes nothing.
+        /// </summary>
         public void Insert<T>(List<T> documents, string collectionName)
         {
+            if (documents.Count == 0) return;
             database.GetCollection<T>(collectionName).InsertMany(documents);
         }
 

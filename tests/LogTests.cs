@@ -53,11 +53,13 @@ namespace ZENDARIX.TOOLS.LOG.Tests
             log.Push("first");
             log.Push("second");
             log.Add();
+            log.PushAndAdd("third");
+            log.Add();
 
             List<TN_AB_LOGMSTEntity> msts = Get("{ CN_S_LOG_TITLE: '" + tag + "' }", out int total);
             Assert.Equal(1, total);
             Assert.Equal(new[] { guid, "OP", "SYS" }, new[] { msts[0].CN_S_GUID, msts[0].CN_S_LOG_TYPE, msts[0].CN_S_LOG_FROM });
-            Assert.Equal(new[] { "first", "second" }, LogHelper.GetDtls(guid).Select(d => d.CN_S_LOG_CONTENT));
+            Assert.Equal(new[] { "first", "second", "third" }, LogHelper.GetDtls(guid).Select(d => d.CN_S_LOG_CONTENT));
         }
 
         [Fact]
