@@ -29,7 +29,8 @@ namespace ZENDARIX.TOOLS.LOG
 
                 #region CN_S_LOG_FROM
                 // Source, title and content are regex-escaped, so they match as plain substrings
-                // anywhere in the field, not as patterns.
+                // anywhere in the field, not as patterns. Content is held by the detail lines, so it
+                // picks the entries that own a matching line.
                 string CN_S_LOG_FROM = searchModel.SearchCondition.CN_S_LOG_FROM;
                 if (!string.IsNullOrEmpty(CN_S_LOG_FROM))
                     querys.Add(Query.Matches("CN_S_LOG_FROM", new BsonRegularExpression(Regex.Escape(CN_S_LOG_FROM))));
@@ -44,7 +45,8 @@ namespace ZENDARIX.TOOLS.LOG
                 #region CN_S_LOG_CONTENT
                 string CN_S_LOG_CONTENT = searchModel.SearchCondition.CN_S_LOG_CONTENT;
                 if (!string.IsNullOrEmpty(CN_S_LOG_CONTENT))
-                    querys.Add(Query.Matches("CN_S_LOG_CONTENT", new BsonRegularExpression(Regex.Escape(CN_S_LOG_CONTENT))));
+                    querys.Add(Query.In("CN_S_GUID", MongoDBSingleton.Instance.Find<TN_AB_LOGDTLEntity>(Query.Matches("CN_S_LOG_CONTENT", new BsonRegularExpression(Regex.Escape(CN_S_LOG_CONTENT))), new SortByDocument(), "TN_AB_LOGDTL")
+                        .Select(d => (BsonValue)d.CN_S_PARENT_GUID).Distinct()));
                 #endregion
 
                 #region CN_T_START

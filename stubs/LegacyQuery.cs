@@ -57,7 +57,8 @@ namespace MongoDB.Driver
 namespace MongoDB.Driver.Builders
 {
     /// <summary>
-    /// Builds filters: {f: v}, {f: /re/}, {f: {$gte: v}}, {f: {$lte: v}} and {$and: [...]}.
+    /// Builds filters: {f: v}, {f: /re/}, {f: {$gte: v}}, {f: {$lte: v}}, {f: {$in: [...]}} and
+    /// {$and: [...]}.
     /// </summary>
     public static class Query
     {
@@ -79,6 +80,11 @@ namespace MongoDB.Driver.Builders
         public static IMongoQuery LTE(string name, BsonValue value)
         {
             return new QueryDocument(new BsonDocument(name, new BsonDocument("$lte", value)));
+        }
+
+        public static IMongoQuery In(string name, IEnumerable<BsonValue> values)
+        {
+            return new QueryDocument(new BsonDocument(name, new BsonDocument("$in", new BsonArray(values))));
         }
 
         public static IMongoQuery And(IEnumerable<IMongoQuery> queries)

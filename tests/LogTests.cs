@@ -114,9 +114,12 @@ namespace ZENDARIX.TOOLS.LOG.Tests
             Record("x", DateTime.Now);
 
             List<TN_AB_LOGMSTEntity> msts = Get("{ CN_S_LOG_TITLE: '" + tag + "[x]' }", out int total);
+            List<TN_AB_LOGMSTEntity> byContent = Get("{ CN_S_LOG_TITLE: '" + tag + "', CN_S_LOG_CONTENT: 'of [x]' }", out int contentTotal);
 
             Assert.Equal(1, total);
             Assert.Equal(tag + "[x]", msts.Single().CN_S_LOG_TITLE);
+            Assert.Equal(1, contentTotal);
+            Assert.Equal(tag + "[x]", byContent.Single().CN_S_LOG_TITLE);
         }
 
         [Fact]
