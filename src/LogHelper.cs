@@ -29,8 +29,7 @@ namespace ZENDARIX.TOOLS.LOG
 
                 #region CN_S_LOG_FROM
                 // Source, title and content are regex-escaped, so they match as plain substrings
-                // anywhere in the field, not as patterns. Content is held by the detail lines, so it
-                // picks the entries that own a matching line.
+                // anywhere in the field, not as patterns.
                 string CN_S_LOG_FROM = searchModel.SearchCondition.CN_S_LOG_FROM;
                 if (!string.IsNullOrEmpty(CN_S_LOG_FROM))
                     querys.Add(Query.Matches("CN_S_LOG_FROM", new BsonRegularExpression(Regex.Escape(CN_S_LOG_FROM))));
@@ -43,6 +42,7 @@ namespace ZENDARIX.TOOLS.LOG
                 #endregion
 
                 #region CN_S_LOG_CONTENT
+                // Content is held by the detail lines, so it picks the entries that own a matching line.
                 string CN_S_LOG_CONTENT = searchModel.SearchCondition.CN_S_LOG_CONTENT;
                 if (!string.IsNullOrEmpty(CN_S_LOG_CONTENT))
                     querys.Add(Query.In("CN_S_GUID", MongoDBSingleton.Instance.Find<TN_AB_LOGDTLEntity>(Query.Matches("CN_S_LOG_CONTENT", new BsonRegularExpression(Regex.Escape(CN_S_LOG_CONTENT))), new SortByDocument(), "TN_AB_LOGDTL")
