@@ -137,7 +137,7 @@ namespace ZENDARIX.TOOLS.LOG
             DateTime dtTime = DateTime.Now;
             if (hour > 0) dtTime = dtTime.AddHours(-hour);
             if (day > 0) dtTime = dtTime.AddDays(-day);
-            IMongoQuery query = Query.LTE("CN_T_CREATE", Convert.ToDateTime(dtTime));
+            IMongoQuery query = Query.LTE("CN_T_CREATE", dtTime);
 
             #endregion
 
